@@ -32,6 +32,12 @@ namespace SolreTec.Cappadocia
 
     public CanvasGroup GlowAlpha;
 
+    protected override void BindOnStart()
+    {
+      AutoBind("TakeMoney", Animate);
+      AutoBind("RestartGame", Disable);
+    }
+
     /// <summary>
     /// Stops every path and hides both pieces so a restart never catches a half-run animation.
     /// </summary>
