@@ -68,6 +68,9 @@ namespace org.ElvoMex.Core
     }
   }
 
+  /// <summary>
+  /// What owns a model: a player seat.
+  /// </summary>
   public interface IBinderScope
   {
     Model Model { get; }
@@ -87,9 +90,9 @@ namespace org.ElvoMex.Core
 
     protected abstract void BindOnStart();
 
-    protected virtual void Start() => BindOnStart();
+    private void Start() => BindOnStart();
 
-    protected virtual void OnDestroy()
+    private void OnDestroy()
     {
       Path?.StopPath();
       foreach (var (name, handler) in bound) Model.EventManager.Remove(name, handler);

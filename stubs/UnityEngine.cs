@@ -22,7 +22,7 @@ namespace UnityEngine
     /// </summary>
     public static void Destroy(Object obj)
     {
-      var go = obj as GameObject ?? ((Component) obj).gameObject;
+      var go = (GameObject) obj;
       foreach (var child in go.transform.children.ToList()) Destroy(child.gameObject);
       go.destroyed = true;
       GameObject.all.Remove(go);
@@ -37,6 +37,9 @@ namespace UnityEngine
       GameObject.all.SelectMany(go => go.components.OfType<T>()).ToArray();
   }
 
+  /// <summary>
+  /// A scene node: its components, the first of which is its transform.
+  /// </summary>
   public class GameObject : Object
   {
     internal static readonly List<GameObject> all = new List<GameObject>();
@@ -66,6 +69,9 @@ namespace UnityEngine
     public void SetActive(bool value) => activeSelf = value;
   }
 
+  /// <summary>
+  /// A part of a GameObject, looked up on it, its parents or its children.
+  /// </summary>
   public class Component : Object
   {
     public GameObject gameObject { get; internal set; }
