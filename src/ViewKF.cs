@@ -52,7 +52,6 @@ namespace SolreTec.Cappadocia
       SetViewText(100);
       _currentTargetValue = 100;
       _currentValue = 100;
-      _currentTargetValue = 100;
       Show();
     }
 
@@ -67,12 +66,12 @@ namespace SolreTec.Cappadocia
     {
       // Interval arrives in milliseconds; 250 becomes a 0.25 s ease, so each step finishes about
       // when the next tick lands.
-      _tickTime = Model.Get("TickInterval", (ulong) 0) * 0.001f;
+      _tickTime = Model.Get("TickInterval", 0uL) * 0.001f;
     }
 
     private void OnTick()
     {
-      var targetValue = Model.Get("KfValue", (ulong) 100);
+      var targetValue = Model.Get("KfValue", 100uL);
       if (_currentTargetValue == targetValue) return;
 
       _currentTargetValue = targetValue;
