@@ -1,4 +1,3 @@
-using System;
 using org.ElvoMex.Core;
 using org.ElvoMex.Core.FiniteStateMachine;
 using SolreTec.Common.Device;
@@ -51,7 +50,7 @@ namespace SolreTec.Cappadocia.States
               Bet = new PSplitPilotBet
               {
                 Place = (uint) PlayerIndex,
-                Bet = Model.Get<UInt64>("BetValue")
+                Bet = Model.Get<ulong>("BetValue")
               }
             }, null, (uint) PlayerIndex)
           .ObserveOnMainThread()
