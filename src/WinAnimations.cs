@@ -107,12 +107,12 @@ namespace SolreTec.Cappadocia
       KFText.SetViewText(Model.Get("KfValue", 0uL));
 
       var startPos = KFSource.position;
-      KFScaleObj.transform.position = startPos;
+      KFScaleObj.position = startPos;
       KFScaleObj.localScale = Vector3.one;
 
       kfPath = EasingPath.EasingCubicEaseIn(CreateNewPath(false), 0.6f, 0, 1, (t) =>
         {
-          KFScaleObj.transform.position = Vector3.Lerp(startPos, KFEndPoint.position, t);
+          KFScaleObj.position = Vector3.Lerp(startPos, KFEndPoint.position, t);
         })
         .EasingCircEaseIn(0.3f, 1, 1.2f, (s) => { KFScaleObj.localScale = new Vector3(s, s, s); })
         .EasingCircEaseOut(0.3f, 1.2f, 1, (s) => { KFScaleObj.localScale = new Vector3(s, s, s); });
