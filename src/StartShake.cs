@@ -34,14 +34,14 @@ namespace SolreTec.Cappadocia
 
       // The loop repeats the whole right-left pair forever until StopPath is called from either
       // handler.
-      var sP = CPath.CreateLoop().Action(() =>
+      var shakePath = CPath.CreateLoop().Action(() =>
       {
         // The start point is re-read every swing, so each ease begins where the last one ended
         // instead of jumping.
         startPos = rectTr.anchoredPosition;
         nextPos = new Vector3(ShakeMax, UnityEngine.Random.Range(-ShakeMax * 0.5f, ShakeMax * 0.5f), 0);
       });
-      sP = sP.EasingQuadEaseInOut(Duration, 0, 1, (t) =>
+      shakePath = shakePath.EasingQuadEaseInOut(Duration, 0, 1, (t) =>
       {
         rectTr.anchoredPosition = Vector3.Lerp(startPos, nextPos, t);
       });
@@ -49,12 +49,12 @@ namespace SolreTec.Cappadocia
       #endregion
       #region Left Shake
 
-      sP = sP.Action(() =>
+      shakePath = shakePath.Action(() =>
       {
         startPos = rectTr.anchoredPosition;
         nextPos = new Vector3(-ShakeMax, UnityEngine.Random.Range(-ShakeMax * 0.5f, ShakeMax * 0.5f));
       });
-      Path = sP.EasingQuadEaseInOut(Duration, 0, 1, (t) =>
+      Path = shakePath.EasingQuadEaseInOut(Duration, 0, 1, (t) =>
       {
         rectTr.anchoredPosition = Vector3.Lerp(startPos, nextPos, t);
       });
